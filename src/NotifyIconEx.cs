@@ -12,6 +12,19 @@ namespace Tiler
     {
         NotifyIcon icon = new NotifyIcon();
 
+        public NotifyIconEx()
+        {
+            // NotifyIcon raises its Click for the right button too, after the context menu closes;
+            // only a left click is handed on.
+            icon.MouseClick += delegate (object sender, MouseEventArgs e)
+            {
+                if (e.Button == MouseButtons.Left && Click != null)
+                    Click(this, e);
+            };
+            // Leaves the tray when the message loop ends, while the display is still open.
+            Application.ApplicationExit += delegate { icon.Dispose(); };
+        }
+
         public Icon Icon
         {
             get { return icon.Icon; }
@@ -36,10 +49,6 @@ namespace Tiler
             set { icon.Visible = value; }
         }
 
-        public event EventHandler Click
-        {
-            add { icon.Click += value; }
-            remove { icon.Click -= value; }
-        }
+        public event EventHandler Click;
     }
 }
