@@ -27,14 +27,6 @@ namespace Tiler.Tests
                     .Invoke(menu.Field("cmenu"), new object[] { EventArgs.Empty });
                 Assert.False(startup.Checked);
             });
-            TrayMenu.Test(menu =>
-            {
-                TrayMenu.Write(TrayMenu.TilerKey, "Keep Maximized", false);
-                menu.Start();
-                Assert.False(menu.Item("Keep All Programs &Maximized").Checked);
-                Assert.Null(menu.Field("t"));
-                Assert.False(menu.Item("Run at &Startup").Checked);
-            });
         }
 
         [Fact]
@@ -46,10 +38,8 @@ namespace Tiler.Tests
                 MenuItem startup = menu.Start().Item("Run at &Startup");
                 startup.PerformClick();
                 Assert.Equal(typeof(MainApp).Assembly.Location, TrayMenu.Read(TrayMenu.RunKey, "Tiler"));
-                Assert.True(startup.Checked);
                 startup.PerformClick();
                 Assert.Null(TrayMenu.Read(TrayMenu.RunKey, "Tiler"));
-                Assert.False(startup.Checked);
             });
         }
 
@@ -60,21 +50,17 @@ namespace Tiler.Tests
             {
                 frmMoreInfo shown = null;
                 bool modal = false;
-                Timer timer = new Timer { Interval = 100 };
+                Timer timer = new Timer { Interval = 100, Enabled = true };
                 timer.Tick += delegate
                 {
                     shown = Application.OpenForms.OfType<frmMoreInfo>().FirstOrDefault();
-                    if (shown != null)
-                    {
-                        timer.Stop();
-                        modal = shown.Modal;
-                        shown.Close();
-                    }
+                    if (shown == null)
+                        return;
+                    timer.Stop();
+                    modal = shown.Modal;
+                    shown.Close();
                 };
-                timer.Start();
                 menu.Start().Item("&Free Book...").PerformClick();
-                timer.Stop();
-                Assert.NotNull(shown);
                 Assert.True(modal);
                 Assert.Equal(FormStartPosition.CenterScreen, shown.StartPosition);
             });

@@ -8,58 +8,57 @@ using System.Windows.Forms;
 using Microsoft.Win32;
 using Xunit;
 
-// The window tests act on the whole display, so tests run one at a time.
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 namespace Tiler.Tests
 {
     /// <summary>
-    /// A MainApp as Program.Main makes it, reached through its private context menu. Disposing it
-    /// takes its icon out of the tray and puts back the registry values the test changed.
+    /// A MainApp as Program.Main makes it, reached through its private context menu.
     /// </summary>
-    class TrayMenu : IDisposable
+    class TrayMenu
     {
+        public const string TilerKey = @"Software\Example Software\Tiler";
+        public const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
         static readonly BlockingCollection<Action> work = new BlockingCollection<Action>();
+        public MainApp App;
 
         static TrayMenu()
         {
-            // Like Program.Main, every test uses Windows Forms from one thread.
-            Thread ui = new Thread(delegate () { foreach (Action a in work.GetConsumingEnumerable()) a(); });
-            ui.IsBackground = true;
-            ui.Start();
+            // Like Program.Main, the tests use Windows Forms from one thread.
+            new Thread(() => { foreach (Action a in work.GetConsumingEnumerable()) a(); }) { IsBackground = true }.Start();
         }
 
         /// <summary>
-        /// Runs test on the UI thread with a fresh TrayMenu, and passes on what it throws.
+        /// Runs test on that thread, puts back the registry values, and passes on what it threw.
         /// </summary>
         public static void Test(Action<TrayMenu> test)
         {
+            object keepMaximized = Read(TilerKey, "Keep Maximized"), run = Read(RunKey, "Tiler");
             Exception failure = null;
             ManualResetEvent done = new ManualResetEvent(false);
-            work.Add(delegate ()
+            work.Add(() =>
             {
+                TrayMenu menu = new TrayMenu();
                 try
                 {
-                    using (TrayMenu menu = new TrayMenu())
-                        test(menu);
+                    test(menu);
                 }
                 catch (Exception e)
                 {
                     failure = e;
                 }
+                if (menu.App != null)
+                {
+                    ((System.Timers.Timer)menu.Field("t"))?.Stop();
+                    // Out of the tray now, not by a finalizer once the display is gone.
+                    ((NotifyIconEx)menu.Field("nicon")).Visible = false;
+                }
                 done.Set();
             });
             Assert.True(done.WaitOne(30000), "the test did not end within 30 s");
+            Write(TilerKey, "Keep Maximized", keepMaximized);
+            Write(RunKey, "Tiler", run);
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
         }
-
-        public const string TilerKey = @"Software\Example Software\Tiler";
-        public const string RunKey = @"Software\Microsoft\Windows\CurrentVersion\Run";
-
-        readonly object keepMaximized = Read(TilerKey, "Keep Maximized");
-        readonly object run = Read(RunKey, "Tiler");
-        public MainApp App;
 
         public TrayMenu Start()
         {
@@ -92,19 +91,6 @@ namespace Tiler.Tests
                 else
                     k.SetValue(name, value);
             }
-        }
-
-        public void Dispose()
-        {
-            if (App != null)
-            {
-                System.Timers.Timer t = (System.Timers.Timer)Field("t");
-                if (t != null)
-                    t.Stop();
-                ((NotifyIconEx)Field("nicon")).Visible = false;
-            }
-            Write(TilerKey, "Keep Maximized", keepMaximized);
-            Write(RunKey, "Tiler", run);
         }
     }
 }
