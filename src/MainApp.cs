@@ -24,7 +24,7 @@ namespace Tiler
         static extern bool GetWindowThreadProcessId(IntPtr hwnd, out uint processid);
 
         [DllImport("user32")]
-        static extern long SendMessage(IntPtr hwnd, uint msg, long wparam, long lparam);
+        static extern IntPtr SendMessage(IntPtr hwnd, uint msg, IntPtr wparam, IntPtr lparam);
         /// <summary>
         /// ShowWindow command value that maximizes the window.
         /// </summary>
@@ -89,6 +89,7 @@ namespace Tiler
             //see if autostart is set
             RegistryKey rkeyr = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
             string value = rkeyr.GetValue("Tiler", "").ToString();
+            rkeyr.Close();
             // Index 4 is "Run at Startup"; it is checked only when a non-empty Run value named
             // Tiler exists. Reordering the menu must keep that item at index 4.
             if (value != "")
@@ -114,6 +115,7 @@ namespace Tiler
         {
             RegistryKey rkeyr = Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\Run");
             string value = rkeyr.GetValue("Tiler", "").ToString();
+            rkeyr.Close();
             if (value != "")
                 cmenu.MenuItems[4].Checked = true;
             else
@@ -207,7 +209,7 @@ namespace Tiler
                     // Both sides are lower-cased, matching myname.
                     if (p.ProcessName.ToLower() != myname && p.ProcessName.ToLower() != "devenv")
                     {
-                        SendMessage(win.Handle, WM_CLOSE, 0, 0);
+                        SendMessage(win.Handle, WM_CLOSE, IntPtr.Zero, IntPtr.Zero);
                     }
                 }
             }
@@ -263,6 +265,7 @@ namespace Tiler
                 rkey.SetValue("Tiler", Assembly.GetExecutingAssembly().Location);
                 mi.Checked = true;
             }
+            rkey.Close();
         }
     }
 }
