@@ -28,7 +28,7 @@ namespace Tiler
         /// <summary>
         /// ShowWindow command value that maximizes the window.
         /// </summary>
-        const int SW_MAXIMIZED = 3;
+        const int SW_MAXIMIZE = 3;
         /// <summary>
         /// Asks a window to close, as its close button does; the owning program may still prompt or
         /// refuse.
@@ -143,7 +143,7 @@ namespace Tiler
                     // Windows of this process are never maximized.
                     if ((int)processid != me)
                     {
-                        ShowWindow(win.Handle, SW_MAXIMIZED);
+                        ShowWindow(win.Handle, SW_MAXIMIZE);
                     }
                 }
             }
